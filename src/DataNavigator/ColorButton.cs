@@ -210,8 +210,8 @@ namespace DataNavigator
         // Draw the button
         private void DrawButton(Graphics g)
         {
-            // The pen and brushes are created again on each draw. The state picks between the up
-            // and down colour sets.
+            // The pen and brushes are created again on each draw and disposed after it. The state
+            // picks between the up and down colour sets.
             if (m_State == State.Up)
             {
                 brush = new SolidBrush(m_BackColor);
@@ -291,7 +291,11 @@ namespace DataNavigator
                                                         m_Image.Width, m_Image.Height);
                     g.DrawImage(m_Image, destRect, 0, 0, m_Image.Width, m_Image.Height, GraphicsUnit.Pixel, imgAttr);
                 }
+                imgAttr.Dispose();
             }
+            pen.Dispose();
+            brush.Dispose();
+            textBrush.Dispose();
         }
 
         /// <summary>
@@ -349,16 +353,18 @@ namespace DataNavigator
                 (m_bmp.Width != Width) ||
                 (m_bmp.Height != Height))
             {
-
+                if (null != m_bmp)
+                {
+                    m_graphics.Dispose();
+                    m_bmp.Dispose();
+                }
                 m_bmp = new Bitmap(Width, Height);
                 m_graphics = Graphics.FromImage(m_bmp);
-                // Only an ellipse leaves its corners unpainted, so they are first cleared to the
-                // parent's back colour. This needs a parent and runs only when the bitmap is
-                // reallocated.
-                if (m_Shape == Shape.Ellipse)
-                    m_graphics.Clear(this.Parent.BackColor);
             }
-
+            // Only an ellipse leaves its corners unpainted, so they are first cleared to the
+            // parent's back colour. This needs a parent.
+            if (m_Shape == Shape.Ellipse)
+                m_graphics.Clear(this.Parent.BackColor);
         }
     }
 }

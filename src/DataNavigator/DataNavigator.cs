@@ -22,28 +22,27 @@ namespace DataNavigator
         public event EventHandler LastClicked;
 
         /// <summary>
-        /// These controls and settings are static, so every navigator in the process shares one set
-        /// of buttons, one label and one set of colours and widths.
+        /// Each navigator has its own buttons, label, colours and widths.
         /// </summary>
-        private static ColorButton m_btnFirst = new ColorButton();
-        private static ColorButton m_btnPrevious = new ColorButton();
-        private static ColorButton m_btnNext = new ColorButton();
-        private static ColorButton m_btnLast = new ColorButton();
-        private static ColorButton m_btnDelete = new ColorButton();
-        private static ColorButton m_btnNew = new ColorButton();
-        private static ColorButton m_btnCancel = new ColorButton();
-        private static ColorButton m_btnOK = new ColorButton();
-        private static Label m_lblRecord = new Label();
+        private ColorButton m_btnFirst = new ColorButton();
+        private ColorButton m_btnPrevious = new ColorButton();
+        private ColorButton m_btnNext = new ColorButton();
+        private ColorButton m_btnLast = new ColorButton();
+        private ColorButton m_btnDelete = new ColorButton();
+        private ColorButton m_btnNew = new ColorButton();
+        private ColorButton m_btnCancel = new ColorButton();
+        private ColorButton m_btnOK = new ColorButton();
+        private Label m_lblRecord = new Label();
 
         private object m_dataSource;
         private string m_dataMember;
-        private static bool m_editVisible = true;
-        private static Color m_btnBackColor = Color.Gainsboro;
-        private static Color m_btnForeColor = Color.Black;
-        private static Color m_btnForeDownColor = Color.Black;
-        private static Color m_btnBackDownColor = Color.Gray;
+        private bool m_editVisible = true;
+        private Color m_btnBackColor = Color.Gainsboro;
+        private Color m_btnForeColor = Color.Black;
+        private Color m_btnForeDownColor = Color.Black;
+        private Color m_btnBackDownColor = Color.Gray;
 
-        private static int m_buttonWidth = 20;
+        private int m_buttonWidth = 20;
 
         public bool ShowEditButtons
         {
@@ -227,8 +226,8 @@ namespace DataNavigator
         }
 
         /// <summary>
-        /// Each paint adds the controls again, re-reads the images and re-lays out everything from
-        /// the current width. Click is detached before it is attached so the handler stays
+        /// Each paint adds the controls again, reads each image once and re-lays out everything
+        /// from the current width. Click is detached before it is attached so the handler stays
         /// registered only once.
         /// </summary>
         protected override void OnPaint(PaintEventArgs e)
@@ -238,28 +237,32 @@ namespace DataNavigator
             this.Controls.Add(m_btnFirst);
             SetButtonAttributes(m_btnFirst);
             m_btnFirst.Location = new Point(0, 0);
-            m_btnFirst.Image = new Bitmap(myAssembly.GetManifestResourceStream(myAssembly.GetName().Name + ".resources.first.gif"));
+            if (m_btnFirst.Image == null)
+                m_btnFirst.Image = new Bitmap(myAssembly.GetManifestResourceStream(myAssembly.GetName().Name + ".resources.first.gif"));
             m_btnFirst.Click -= new EventHandler(OnButtonClick);
             m_btnFirst.Click += new EventHandler(OnButtonClick);
 
             this.Controls.Add(m_btnPrevious);
             SetButtonAttributes(m_btnPrevious);
             m_btnPrevious.Location = new Point(m_buttonWidth, 0);
-            m_btnPrevious.Image = new Bitmap(myAssembly.GetManifestResourceStream(myAssembly.GetName().Name + ".resources.prev.gif"));
+            if (m_btnPrevious.Image == null)
+                m_btnPrevious.Image = new Bitmap(myAssembly.GetManifestResourceStream(myAssembly.GetName().Name + ".resources.prev.gif"));
             m_btnPrevious.Click -= new EventHandler(OnButtonClick);
             m_btnPrevious.Click += new EventHandler(OnButtonClick);
 
             this.Controls.Add(m_btnNew);
             SetButtonAttributes(m_btnNew);
             m_btnNew.Location = new Point(m_buttonWidth * 2, 0);
-            m_btnNew.Image = new Bitmap(myAssembly.GetManifestResourceStream(myAssembly.GetName().Name + ".resources.new.gif"));
+            if (m_btnNew.Image == null)
+                m_btnNew.Image = new Bitmap(myAssembly.GetManifestResourceStream(myAssembly.GetName().Name + ".resources.new.gif"));
             m_btnNew.Click -= new EventHandler(OnButtonClick);
             m_btnNew.Click += new EventHandler(OnButtonClick);
 
             this.Controls.Add(m_btnDelete);
             SetButtonAttributes(m_btnDelete);
             m_btnDelete.Location = new Point(m_buttonWidth * 3, 0);
-            m_btnDelete.Image = new Bitmap(myAssembly.GetManifestResourceStream(myAssembly.GetName().Name + ".resources.delete.gif"));
+            if (m_btnDelete.Image == null)
+                m_btnDelete.Image = new Bitmap(myAssembly.GetManifestResourceStream(myAssembly.GetName().Name + ".resources.delete.gif"));
             m_btnDelete.Click -= new EventHandler(OnButtonClick);
             m_btnDelete.Click += new EventHandler(OnButtonClick);
 
@@ -278,28 +281,32 @@ namespace DataNavigator
             // Right-side buttons are placed from the right edge, so they follow the control's
             // width.
             m_btnCancel.Location = new Point(this.Width - m_buttonWidth * 4, 0);
-            m_btnCancel.Image = new Bitmap(myAssembly.GetManifestResourceStream(myAssembly.GetName().Name + ".resources.cancel.gif"));
+            if (m_btnCancel.Image == null)
+                m_btnCancel.Image = new Bitmap(myAssembly.GetManifestResourceStream(myAssembly.GetName().Name + ".resources.cancel.gif"));
             m_btnCancel.Click -= new EventHandler(OnButtonClick);
             m_btnCancel.Click += new EventHandler(OnButtonClick);
 
             this.Controls.Add(m_btnOK);
             SetButtonAttributes(m_btnOK);
             m_btnOK.Location = new Point(this.Width - (m_buttonWidth * 3), 0);
-            m_btnOK.Image = new Bitmap(myAssembly.GetManifestResourceStream(myAssembly.GetName().Name + ".resources.ok.gif"));
+            if (m_btnOK.Image == null)
+                m_btnOK.Image = new Bitmap(myAssembly.GetManifestResourceStream(myAssembly.GetName().Name + ".resources.ok.gif"));
             m_btnOK.Click -= new EventHandler(OnButtonClick);
             m_btnOK.Click += new EventHandler(OnButtonClick);
 
             this.Controls.Add(m_btnNext);
             SetButtonAttributes(m_btnNext);
             m_btnNext.Location = new Point(this.Width - m_buttonWidth * 2, 0);
-            m_btnNext.Image = new Bitmap(myAssembly.GetManifestResourceStream(myAssembly.GetName().Name + ".resources.next.gif"));
+            if (m_btnNext.Image == null)
+                m_btnNext.Image = new Bitmap(myAssembly.GetManifestResourceStream(myAssembly.GetName().Name + ".resources.next.gif"));
             m_btnNext.Click -= new EventHandler(OnButtonClick);
             m_btnNext.Click += new EventHandler(OnButtonClick);
 
             this.Controls.Add(m_btnLast);
             SetButtonAttributes(m_btnLast);
             m_btnLast.Location = new Point(this.Width - m_buttonWidth, 0);
-            m_btnLast.Image = new Bitmap(myAssembly.GetManifestResourceStream(myAssembly.GetName().Name + ".resources.last.gif"));
+            if (m_btnLast.Image == null)
+                m_btnLast.Image = new Bitmap(myAssembly.GetManifestResourceStream(myAssembly.GetName().Name + ".resources.last.gif"));
             m_btnLast.Click -= new EventHandler(OnButtonClick);
             m_btnLast.Click += new EventHandler(OnButtonClick);
 
@@ -308,7 +315,8 @@ namespace DataNavigator
 
         /// <summary>
         /// Cancel and Delete act at once and return. Commit ends the edit. Every other button first
-        /// commits the pending edit, and moves only if that commit succeeds.
+        /// commits the pending edit, and moves only if that commit succeeds. A failed commit asks
+        /// whether to correct the value, and cancels the edit if not.
         /// </summary>
         private void OnButtonClick(object sender, EventArgs e)
         {
@@ -337,7 +345,19 @@ namespace DataNavigator
 
                 if (sender.Equals(m_btnOK))
                 {
-                    bmb.EndCurrentEdit();
+                    try
+                    {
+                        bmb.EndCurrentEdit();
+                    }
+                    catch (Exception ex)
+                    {
+                        string msg = ex.Message + " Do you want to correct value?";
+                        DialogResult dlgResult = MessageBox.Show(msg, "Error when commiting the row to the original data store.", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
+                        if (dlgResult != DialogResult.Yes)
+                            bmb.CancelCurrentEdit();
+                        UpdateControls();
+                        return;
+                    }
                     if (CommitClicked != null)
                         CommitClicked(this, e);
                 }
@@ -359,6 +379,7 @@ namespace DataNavigator
                                 bmb.Position = 0;
                             }
                         }
+                        UpdateControls();
                         return;
                     }
 

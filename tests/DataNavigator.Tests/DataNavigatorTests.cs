@@ -8,9 +8,6 @@ using System.Windows.Forms;
 using DataNavigatorControl;
 using Xunit;
 
-// The navigator's buttons and label are static: every navigator in the process shares them.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace DataNavigator.Tests
 {
     public class DataNavigatorTests : IDisposable
@@ -21,13 +18,8 @@ namespace DataNavigator.Tests
         Form form;
         DataNavigator dn;
 
-        // The buttons and label are shared: the navigator is unbound first, so that its click
-        // handler on them does nothing later, and they are taken out of it, so that they are not
-        // disposed with its form.
         public void Dispose()
         {
-            dn.SetDataBinding(null);
-            dn.Controls.Clear();
             form.Dispose();
         }
 
@@ -90,6 +82,11 @@ namespace DataNavigator.Tests
             Assert.Equal("Item 0", Box.Text);
             Assert.Equal("1 of 20", RecordText);
             Assert.Equal(8, Buttons.Length);
+
+            PropertyInfo image = Buttons[0].GetType().GetProperty("Image");
+            object firstImage = image.GetValue(Buttons[0]);
+            dn.Refresh();
+            Assert.Same(firstImage, image.GetValue(Buttons[0]));
         }
 
         [Fact]
@@ -133,6 +130,32 @@ namespace DataNavigator.Tests
             Click(Next);
             Assert.Equal("Item 1", Box.Text);
             Assert.Equal("Hello", Table.Rows[0]["item"]);
+        }
+
+        [Fact]
+        public void FailedCommitAsksAndNoCancelsTheEdit()
+        {
+            StartDemo();
+            Table.Columns["item"].AllowDBNull = false;
+            Timer answer = new Timer { Interval = 100 };
+            answer.Tick += (s, e) =>
+            {
+                foreach (Form open in Application.OpenForms.Cast<Form>().Where(f => f != form).ToArray())
+                    open.DialogResult = DialogResult.No;
+            };
+            answer.Start();
+            Click(New, OK);
+            Assert.Equal(20, Table.Rows.Count);
+            Assert.Equal("20 of 20", RecordText);
+
+            Click(New, Previous);
+            Assert.Equal(20, Table.Rows.Count);
+            Assert.Equal("20 of 20", RecordText);
+
+            Click(New, First);
+            answer.Dispose();
+            Assert.Equal(20, Table.Rows.Count);
+            Assert.Equal("1 of 20", RecordText);
         }
 
         [Fact]
@@ -214,6 +237,13 @@ namespace DataNavigator.Tests
             dn.Refresh();
             Assert.All(Buttons, c => { Assert.Equal(30, c.Width); Assert.Equal(Color.Red, c.BackColor); });
 
+            DataNavigator other = new DataNavigator { Size = new Size(224, 16), Top = 20 };
+            form.Controls.Add(other);
+            other.SetDataBinding(new List<string> { "a", "b" });
+            other.Refresh();
+            Assert.Equal(9, dn.Controls.Count);
+            Assert.Equal(20, other.Controls[First].Width);
+
             List<string> raised = new List<string>();
             dn.FirstClicked += (s, e) => raised.Add("First " + RecordText);
             dn.PreviousClicked += (s, e) => raised.Add("Previous " + RecordText);
@@ -227,6 +257,7 @@ namespace DataNavigator.Tests
             Click(Next, Last, Previous, First, New, Cancel, New, OK, Delete);
             Assert.Equal(new[] { "Next 2 of 3", "Last 3 of 3", "Previous 2 of 3", "First 1 of 3",
                 "New 4 of 4", "Cancel 3", "New 4 of 4", "Commit 4", "Delete 3" }, raised);
+            Assert.Equal("1 of 2", other.Controls[Record].Text);
         }
 
         [Fact]
