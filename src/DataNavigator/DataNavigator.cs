@@ -198,7 +198,7 @@ namespace DataNavigator
             if (bmb == null || bmb.Count == 0)
             {
                 m_btnFirst.Enabled = m_btnPrevious.Enabled = m_btnLast.Enabled = m_btnNext.Enabled = m_btnDelete.Enabled = m_btnCancel.Enabled = m_btnOK.Enabled = false;
-                m_btnNew.Enabled = !(bmb == null);
+                m_btnNew.Enabled = bmb != null;
                 m_lblRecord.Text = "0 of 0";
                 return;
             }
@@ -271,7 +271,6 @@ namespace DataNavigator
             // With the edit buttons hidden, the label starts after two buttons instead of four.
             // Its width leaves room for the same count on the right: at width 224 and button width
             // 20, it is 64 wide with edit buttons and 144 without.
-            m_lblRecord.Left = m_editVisible ? m_buttonWidth * 4 : m_buttonWidth * 2;
             m_lblRecord.Location = m_editVisible ? new Point(m_buttonWidth * 4, 0) : new Point(m_buttonWidth * 2, 0);
             m_lblRecord.Width = m_editVisible ? this.Width - (m_buttonWidth * 4 * 2) : this.Width - (m_buttonWidth * 2 * 2);
             m_lblRecord.Height = this.Height;
