@@ -238,8 +238,7 @@ namespace DataNavigator
                 g.DrawRectangle(pen, 0, 0, Width-1, Height-1);
             }
 
-            SizeF sz = new SizeF();
-            sz = g.MeasureString(Text, Font);
+            SizeF sz = g.MeasureString(Text, Font);
 
             // Making space for the image
             float x = 0;
